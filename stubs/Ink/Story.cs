@@ -16,7 +16,7 @@ namespace Ink.Runtime {
 
         public Story(string json) {
             engine.Execute(inkjs);
-            engine.SetValue("json", json.TrimStart('\uFEFF'));
+            engine.SetValue("json", json);
             story = engine.Evaluate("new inkjs.Story(json)");
             variablesState = new VariablesState { story = this };
             state = new StoryState { story = this };

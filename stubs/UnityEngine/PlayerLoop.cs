@@ -50,7 +50,7 @@ namespace UnityEngine {
             }
         }
 
-        public static void Frame() {
+        static void Frame() {
             Time.time += Time.deltaTime;
             SceneManagement.SceneManager.Load();
             foreach (var b in Behaviours(GameObject.world)) {
