@@ -33,14 +33,9 @@ public class GameTests {
     }
 
     [Fact]
-    public void StartLoadsTheStoryAndTheOutroGoesBackToTitle() {
-        Game.Begin();
-        PlayerLoop.Settle();
-        Assert.Contains("[1] Start", screen);
-        Press("Start");
+    public void StartLoadsTheStory() {
+        StartGame();
         Assert.Contains("Humanity Discovered: 0/2", screen);
-        Play("Search", "Continue", "Search", "Continue", "Search", "Continue", "Search", "Back to title");
-        Assert.Contains("[1] Start", screen);
     }
 
     [Fact]
@@ -143,6 +138,7 @@ public class GameTests {
         Press("Something feels different...");
         Assert.Contains("You walk on at dawn", screen);
         Play("Back to title");
+        Assert.Contains("[1] Start", screen);
         Assert.Same(music, Music.singleton);
         Assert.True(music.tracks[0].source.volume > 0.6f);
         Assert.Single(Regex.Matches(screen, "track 1"));
