@@ -40,10 +40,12 @@ public class CraftIngredientView : MonoBehaviour {
         }
         views.Clear();
         // A selection survives a refresh only while the player still holds some of that attribute,
-        // since attributes at zero leave playerAttributes.
+        // since attributes at zero leave playerAttributes; a dropped selection leaves the crafting
+        // ingredients too.
         if (selectedAttribute != null && !inky.playerAttributes.Contains(selectedAttribute)) {
             selectedAttribute = null;
             selectedIngredientView.gameObject.SetActive(false);
+            parent.onIngredientSelected();
         }
     }
 

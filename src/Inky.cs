@@ -289,6 +289,10 @@ public class Inky : MonoBehaviour {
     }
 
     public void consumeIngredient(AttributeData data) {
+        // Both slots may hold the same attribute, so there may be none left for the second.
+        if (data.quantity <= 0) {
+            return;
+        }
         attributeChanges += data.name + " - 1" + "\n";
         // The local quantity changes before the Ink variable, so both hold the same value after
         // the write.

@@ -91,8 +91,14 @@ public class GameTests {
         Press("Craft");
         Assert.Contains("Scrap - 1\nScrap - 1\nNothing found.", screen);
         Assert.DoesNotContain("Selected:", screen);
+        Assert.DoesNotContain("???", screen);
         Press("Back");
         Assert.Contains("[1] Search", screen);
+        // One Scrap held in both slots is consumed once.
+        Play("Search", "Craft", "Scrap");
+        Press("Scrap", 1);
+        Press("Craft");
+        Assert.Equal(0, inky.attributeMap["scrap"].quantity);
     }
 
     [Fact]
