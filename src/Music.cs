@@ -25,9 +25,9 @@ public class Music : MonoBehaviour {
     public void OnLevelWasLoaded() {
         ink = FindObjectOfType(typeof(Inky)) as Inky;
         if (ink) {
-            // This works out to 1 divided by the track count. For example, 4 tracks give 0.25, so
+            // One band per track. For example, 4 tracks give 0.25, so
             // each quarter of discovered humanity selects the next track.
-            changeThreshold = (float)ink.maxHuman / (float)tracks.Count / ink.maxHuman;
+            changeThreshold = 1f / tracks.Count;
         } else {
             FadeInTrack( 0);
         }
@@ -36,7 +36,7 @@ public class Music : MonoBehaviour {
     void Update() {
         if (ink) {
             // At a fraction of 1 no band matches, so the last fade keeps playing.
-            humanPercent = (float)ink.humanityDiscovered / (float)ink.maxHuman;
+            humanPercent = (float)ink.humanityDiscovered / ink.maxHuman;
             for (int i = 0; i < tracks.Count; i++) {
                 if (humanPercent < (i + 1) * changeThreshold) {
                     FadeInTrack(i);
