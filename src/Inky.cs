@@ -130,7 +130,7 @@ public class Inky : MonoBehaviour {
             Debug.Log("[Inky] onAttributeChange:" + name + " = " + quantity);
             // For example, 2 to 5 lists "+3" in green; a drop to 1 lists "-1" in red, with the
             // minus coming from the number itself.
-            attributeChanges += attribute.name + " " + ((change > 0) ? "<color=green>+" : "<color=red>") + change + "</color>" + "\n";
+            attributeChanges += attribute.name + " " + ((change > 0) ? "<color=green>+" : "<color=red>") + change + "</color>\n";
         }
         attribute.quantity = quantity;
         updatePlayerAttribute(attribute);
@@ -293,7 +293,7 @@ public class Inky : MonoBehaviour {
         if (data.quantity <= 0) {
             return;
         }
-        attributeChanges += data.name + " - 1" + "\n";
+        attributeChanges += data.name + " - 1\n";
         // The local quantity changes before the Ink variable, so both hold the same value after
         // the write.
         data.quantity--;
@@ -309,7 +309,7 @@ public class Inky : MonoBehaviour {
         var attribute = attributeMap[recipe.attributeName];
         attribute.quantity++;
         story.variablesState[attribute.key] = attribute.quantity;
-        attributeChange(attribute.name + " " + "+1");
+        attributeChange(attribute.name + " +1");
         _dirty = true;
     }
 
