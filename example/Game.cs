@@ -1,4 +1,4 @@
-// The start: does the host's part and no more. It builds the scenes that the scripts name, as
+// The entry point, in place of the Unity host. It builds the scenes that the scripts name, as
 // their Unity scenes would hold them, and runs the stand-in engine's player loop on the text screen.
 using System;
 using System.Collections.Generic;

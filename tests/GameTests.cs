@@ -8,7 +8,7 @@ using Xunit;
 
 [assembly: CollectionBehavior(DisableTestParallelization = true)]
 
-/// <summary>Plays the start's own scenes through the stand-in engine's player loop, as a player would.</summary>
+/// <summary>Plays the example's own scenes through the stand-in engine's player loop, as a player would.</summary>
 public class GameTests {
     static Inky inky => (Inky)Object.FindObjectOfType(typeof(Inky));
 
